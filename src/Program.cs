@@ -1,4 +1,4 @@
-using FenmeTec.CP.cp_sbus;
+using static FenmeTec.CP.cp_sbus;
 using FenmeTec.Forms;
 using FenmeTec.Serial;
 using System.Threading;

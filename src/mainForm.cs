@@ -197,7 +197,7 @@ namespace FenmeTec
          this.BeginInvoke(act);
       }
 
-      private void configToolStripMenuItem_Click(object sender, EventArgs e)
+      internal static void configToolStripMenuItem_Click(object sender, EventArgs e)
       {
           // A default file is written only when none exists, so an existing configuration is never
           // overwritten.

@@ -62,7 +62,7 @@ namespace FenmeTec.Bridge
             if (_global.mavBridge[ID].Baud != baud)
             {
                 string url = _global.mavBridge[ID].URL;
-                string port = _global.mavBridge[ID].Port;
+                int port = _global.mavBridge[ID].Port;
                 string uart = _global.mavBridge[ID].Uart;
                 _global.mavBridge[ID].ChangeBaud(baud);
             }

@@ -1,4 +1,4 @@
-using MAVLink;
+using static MAVLink;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 

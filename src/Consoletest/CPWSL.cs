@@ -172,6 +172,8 @@ namespace Consoletest {
 
         private static string shellQuote(string? value){
             if(string.IsNullOrEmpty(value)) return "";
+            // A leading ~/ stays outside the quotes so the shell still expands it to the home folder.
+            if(value.StartsWith("~/")) return "~/" + shellQuote(value.Substring(2));
             // Wraps the value in single quotes and turns each embedded quote into close-quote,
             // escaped quote, reopen.
             return "'" + value.Replace("'", "'\\''") + "'";

@@ -38,6 +38,8 @@ namespace FenmeTec.DockerForm
 
 		protected override void OnCreateControl()
 		{
+			// The base raises Load; Mono's message loop runs no UI timer before the main form has loaded.
+			base.OnCreateControl();
 			// In the designer the bridge globals and settings are not set up, so docks are only
 			// built at run time.
 			if (LicenseManager.UsageMode != LicenseUsageMode.Designtime)
@@ -128,7 +130,9 @@ namespace FenmeTec.DockerForm
 		private void __exitToolStripMenuItem_Click(object sender, EventArgs e)
 		{
             _global.ExitAll();
-            Application.Exit();
+            // Closing the main window ends Application.Run; Application.Exit would close the docks
+            // before OnClosing saves the layout, leaving an empty layout file.
+            Close();
 		}
 
         // 설정을 불러와 메인폼의 TopMost 및 크기 속성을 변경함
@@ -176,6 +180,17 @@ namespace FenmeTec.DockerForm
             }
 
         }
+        /// <summary>
+        /// One SITL window at a time. It clears _global.GSForm when it closes, so the next Start
+        /// opens a new one.
+        /// </summary>
+        private void __startWSLSITLToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (_global.GSForm == null) _global.GSForm = new Forms.SITLForm();
+            _global.GSForm.Show();
+            _global.GSForm.WindowState = FormWindowState.Normal;
+        }
+
         /// <summary>
         /// The caller's StringBuilder is reused on every tick to avoid allocating a new one each
         /// second. Its previous contents are always cleared first.
@@ -407,12 +422,14 @@ namespace FenmeTec.DockerForm
             __startWSLSITLToolStripMenuItem.Name = "__startWSLSITLToolStripMenuItem";
             __startWSLSITLToolStripMenuItem.Size = new Size(160, 22);
             __startWSLSITLToolStripMenuItem.Text = "Start";
+            __startWSLSITLToolStripMenuItem.Click += new EventHandler(__startWSLSITLToolStripMenuItem_Click);
             // 
             // __configToolStripMenuItem
             // 
             __configToolStripMenuItem.Name = "__configToolStripMenuItem";
             __configToolStripMenuItem.Size = new Size(160, 22);
             __configToolStripMenuItem.Text = "Config";
+            __configToolStripMenuItem.Click += new EventHandler(MainForm.configToolStripMenuItem_Click);
             // 
             // toolStripMenuItem3
             // 

@@ -86,6 +86,7 @@ namespace FenmeTec.GS
                     // stripped to get the name.
                     string paramid = Encoding.UTF8.GetString(p.param_id).Replace("\0", "");
                     string message = "paramid::" + paramid + ", " + "value: " + p.param_value.ToString();
+                    showParam(paramid, p.param_value.ToString());
                     break;
 
                 case (uint)MAVLink.MAVLINK_MSG_ID.HEARTBEAT:
@@ -94,6 +95,23 @@ namespace FenmeTec.GS
             }
         }
 
+
+        /// <summary>
+        /// One row per parameter name; a repeat only updates the value cell.
+        /// </summary>
+        private void showParam(string name, string value)
+        {
+            var list = ViewParamTree;
+            if (list == null || list.IsDisposed) return;
+            list.BeginInvoke(new Action(() =>
+            {
+                var row = list.Items.Cast<ListViewItem>().FirstOrDefault(x => x.SubItems[1].Text == name);
+                if (row == null)
+                    list.Items.Add(new ListViewItem(new[] { (list.Items.Count + 1).ToString(), name, value, "" }));
+                else
+                    row.SubItems[2].Text = value;
+            }));
+        }
 
         private void _wsl_OnSITLClosed(object? sender, EventArgs e)
         {

@@ -358,6 +358,7 @@ namespace FenmeTec.Network
                             foreach (var msg in parsed)
                                 _messages.Enqueue(msg);
                         }
+                        if (parsed.Count > 0) _ = RaiseOnMavlinkParsedAsync();
                     }
                 }
                 catch
@@ -382,7 +383,8 @@ namespace FenmeTec.Network
                         // 이벤트가 드물게 밀리는 케이스 방어: Poll로 보강
                         try
                         {
-                            var socket = _stream.Socket;
+                            // NetworkStream.Socket is protected on .NET Framework, so it is read by reflection.
+                            var socket = (Socket?)typeof(NetworkStream).GetProperty("Socket", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(_stream);
                             if (socket == null) { Thread.Sleep(1); return; }
 
                             // 2ms 기다렸다 다시 검사
@@ -423,6 +425,7 @@ namespace FenmeTec.Network
                     var data = _parser.ParseBytes(buffer, size.Value);
                     lock (_messages)
                         foreach (var m in data) _messages.Enqueue(m);
+                    if (data.Count > 0) _ = RaiseOnMavlinkParsedAsync();
                 }
                 catch
                 {

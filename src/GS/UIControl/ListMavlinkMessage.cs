@@ -1,5 +1,5 @@
-using deepbridge.MavBridge;
-using MAVLink;
+using static deepbridge.MavBridge;
+using static MAVLink;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -559,8 +559,6 @@ namespace FenmeTec.GS.UIControl
             "Serial0",
             "Serial1",
             "Serial2",
-            "Serial3",
-            "Serial4",
             "Serial5",
             "Serial6",
             "Serial7"});
