@@ -2,7 +2,7 @@
 # The README start command. Builds the program and the stand-ins, makes the USB quad-serial
 # adapter's four ports as pseudo-terminal pairs (socat) with a flight-controller stand-in on the
 # far end of each, lists them for the WMI stand-in, sets what the stand-ins read, and starts the
-# program under Mono (under Xvfb when there is no DISPLAY). Everything it makes lives in .run/.
+# program under Mono (under Xvfb with the openbox window manager when there is no DISPLAY). Everything it makes lives in .run/.
 set -e
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
 RUN=$ROOT/.run
@@ -37,7 +37,8 @@ export FENMETEC_JOYSTICK_STATE="$RUN/joystick.txt"
 export LD_PRELOAD="$OUT/libptyshim.so"
 cd "$OUT"
 if [ -z "$DISPLAY" ]; then
-  xvfb-run -a -s "-screen 0 1400x900x24" mono GroundStation.exe "$@"
+  # A window manager gives the window focus, which Mono needs to raise Activated (title, changelog).
+  xvfb-run -a -s "-screen 0 1400x900x24" sh -c '(openbox >/dev/null 2>&1 &); exec mono GroundStation.exe "$@"' sh "$@"
 else
   mono GroundStation.exe "$@"
 fi

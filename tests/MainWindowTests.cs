@@ -46,7 +46,8 @@ namespace Tests
         static readonly string Version = typeof(MainDock).Assembly.GetName().Version.ToString();
         static string LayoutFile => Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "qualano.mdi.config");
 
-        static DockPanel Panel(MainDock d) => d.Controls.OfType<DockPanel>().Single();
+        // Under Xvfb no window manager gives the window focus, so the activation it would bring is raised here.
+        static void Activate(Form f) => typeof(Form).GetMethod("OnActivated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { EventArgs.Empty });
 
         [Fact]
         public void ClosingSavesTheLayoutAndTheNextStartRestoresIt()
@@ -58,6 +59,7 @@ namespace Tests
             var first = new MainDock();
             first.Show();
             Assert.True(Support.WaitUntil(() => first.Docks != null));
+            Activate(first);
             var docks = first.Docks;
             Assert.Equal(DockState.DockLeft, docks.ComDevice.DockState);
             Assert.Equal(new[] { "Serial0", "Serial1", "Serial2", "Serial5", "Serial6", "Serial7" }, docks.Bridges.Select(b => b.Text));
@@ -93,10 +95,9 @@ namespace Tests
             closer.Start();
             var dock = new MainDock();
             dock.Show();
-            dock.Activate();
-            Support.WaitUntil(() => shown > 0, 3000);
-            dock.Activate();
-            Support.WaitUntil(() => false, 300);
+            Activate(dock);
+            Activate(dock);
+            Support.WaitUntil(() => false, 200);
             closer.Stop();
             dock.Close();
             Assert.Equal(1, shown);

@@ -505,6 +505,8 @@ namespace FenmeTec.DockerForm
             __performance_TextBox.Name = "__performance_TextBox";
             __performance_TextBox.ReadOnly = true;
             __performance_TextBox.Size = new Size(340, 20);
+            // Mono sizes a ToolStripTextBox to the text it has at layout time, so the hosted box keeps the width.
+            __performance_TextBox.TextBox.MinimumSize = new Size(340, 0);
             // 
             // __dockPanel
             // 

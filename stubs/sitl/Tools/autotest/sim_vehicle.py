@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-# Stand-in for ArduPilot's Tools/autotest/sim_vehicle.py: runs the SITL stand-in (stubs/sitl) in the foreground; the real script's arguments (-v ArduCopter -L IXVADOR ...) are ignored.
+# Stand-in for the simulator's Tools/autotest/sim_vehicle.py: runs the SITL stand-in (stubs/sitl) in the foreground; the real script's arguments (-v ArduCopter -L IXVADOR ...) are ignored.
 import os
 import sys
 
