@@ -82,6 +82,25 @@ namespace Tests
         }
 
         [Fact]
+        public void BridgingWorksAfterWindowsReset()
+        {
+            Support.InitGlobals();
+            FenmeTec.Properties.Settings.Default.last_version = Version;
+            var dock = new MainDock();
+            dock.Show();
+            Assert.True(Support.WaitUntil(() => dock.Docks != null));
+            dock.Docks.Reset();
+            Assert.Equal(DockState.DockLeft, dock.Docks.ComDevice.DockState);
+            using (var r = new BridgeTests.Running(1))
+            {
+                Assert.True(Support.WaitUntil(() => dock.Docks.Bridges[1].Enabled));
+                Assert.Same(dock.Docks.Bridges[1].ConsoleView, r.Bridge.ConsoleView);
+            }
+            dock.Close();
+            File.Delete(LayoutFile);
+        }
+
+        [Fact]
         public void ChangelogShowsOncePerVersion()
         {
             Support.InitGlobals();

@@ -19,6 +19,7 @@ namespace Tests
         [Fact]
         public void MonitorCountsMessagesPerIdForTheChosenBridgeAndDirection()
         {
+            Support.InitGlobals();
             using (var r = new BridgeTests.Running(4))
             using (var form = new Form())
             {

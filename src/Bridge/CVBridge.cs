@@ -30,6 +30,10 @@ namespace FenmeTec.Bridge
                 // The bridge writes its console output and rate into these controls.
                 _global.mavBridge[ID].ConsoleView = this.__textBox;
                 _global.mavBridge[ID].FPSView = this.__label;
+
+                // Windows > Reset disposes this panel while the bridge lives on, so it stops calling it.
+                var bridge = _global.mavBridge[ID];
+                Disposed += (s, e) => { bridge.OnConnected -= Bridge_OnConnected; bridge.OnDisconnected -= Bridge_OnDisconnected; };
             }
         }
 
