@@ -39,7 +39,7 @@ namespace Tests
 
                 Assert.True(Support.WaitUntil(() => rows.Items.Count == 1 && rows.Items[0].SubItems[2].Text == "3"));
                 Support.WaitUntil(() => false, 300);
-                Assert.Equal(1, rows.Items.Count);
+                Assert.Single(rows.Items);
                 Assert.Equal(new[] { "1", "HEARTBEAT", "3", "0" }, rows.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
 
                 // Selecting the row shows the fields of the next message with that id.

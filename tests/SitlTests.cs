@@ -53,7 +53,7 @@ namespace Tests
                     Assert.Equal(new[] { "1", "FENCE_RADIUS" }, new[] { list.Items[0].Text, list.Items[0].SubItems[1].Text });
                     net.Wsl.Command("param set FENCE_RADIUS 90");
                     Assert.True(Support.WaitUntil(() => list.Items[0].SubItems[2].Text == "90"));
-                    Assert.Equal(1, list.Items.Count);
+                    Assert.Single(list.Items);
 
                     net.Wsl.Command("rc 3 1500");
                     Assert.True(Support.WaitUntil(() => box.Text.Contains("rc 3 1500")), box.Text);
