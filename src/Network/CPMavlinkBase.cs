@@ -122,6 +122,8 @@ namespace FenmeTec.Network
             }
         }
 
+        // NetworkStream.Socket is protected on .NET Framework, so the read pass reaches it by reflection.
+        private static readonly System.Reflection.PropertyInfo? _socketProperty = typeof(NetworkStream).GetProperty("Socket", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
         private SerialPort? _serialPort;
         private int _write_count = 0;
         private int _error_count = 0;
@@ -383,8 +385,7 @@ namespace FenmeTec.Network
                         // 이벤트가 드물게 밀리는 케이스 방어: Poll로 보강
                         try
                         {
-                            // NetworkStream.Socket is protected on .NET Framework, so it is read by reflection.
-                            var socket = (Socket?)typeof(NetworkStream).GetProperty("Socket", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(_stream);
+                            var socket = (Socket?)_socketProperty?.GetValue(_stream);
                             if (socket == null) { Thread.Sleep(1); return; }
 
                             // 2ms 기다렸다 다시 검사
