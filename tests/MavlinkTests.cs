@@ -64,6 +64,18 @@ namespace Tests
         }
 
         [Fact]
+        public void SignedV2FrameDecodesAndTheNextFrameFollows()
+        {
+            var hb = Heartbeat(9);
+            hb[2] |= MAVLINK_IFLAG_SIGNED;
+            ushort crc = MavlinkCRC.crc_accumulate(50, MavlinkCRC.crc_calculate(hb, hb.Length - 2));
+            hb[hb.Length - 2] = (byte)crc; hb[hb.Length - 1] = (byte)(crc >> 8);
+            var signedThenPlain = Cat(hb, Enumerable.Repeat((byte)0xAA, 13).ToArray(), Heartbeat(10));
+            var got = new cp_mavlinkParser().ParseBytes(signedThenPlain, signedThenPlain.Length);
+            Assert.Equal(new uint[] { 9, 10 }, got.Select(m => ((mavlink_heartbeat_t)m.data).custom_mode));
+        }
+
+        [Fact]
         public void ShortV2PayloadIsZeroFilled()
         {
             var f = Support.Frame(MAVLINK_MSG_ID.HEARTBEAT, new mavlink_heartbeat_t { custom_mode = 5 });
@@ -100,11 +112,37 @@ namespace Tests
                     Assert.Equal(4, items.Count);
                     Assert.Equal(37.519913f, items[0].x);
                     Assert.Equal(126.610070f, items[3].y);
-                    Assert.Equal(new float[] { 0, 10, 20, 30 }, items.Select(i => i.z));
+                    Assert.Equal(new float[] { 10, 20, 30, 40 }, items.Select(i => i.z));
+                    Assert.Equal(new ushort[] { 0, 1, 2, 3 }, items.Select(i => i.seq));
+                    Assert.Equal(new byte[] { 1, 0, 0, 0 }, items.Select(i => i.current));
                     Assert.All(items, i => Assert.Equal((ushort)MAV_CMD.WAYPOINT, i.command));
+                    Assert.All(items, i => Assert.Equal((1, 0f, 0f, 0f), (i.autocontinue, i.param1, i.param2, i.param3)));
                 }
             }
             finally { link.Close(); listener.Stop(); }
+        }
+
+        [Fact]
+        public void SerialLinkSendsParamRequestsAndRcOverrides()
+        {
+            using (var pty = new PtyPair())
+            {
+                var link = new CPMavlinkCOM();
+                Assert.True(link.Connect(pty.Port, 57600), link.LastError);
+                try
+                {
+                    using (var c = new Collector(pty.OpenFar()))
+                    {
+                        link.RequestParam("FENCE_RADIUS");
+                        link.OverrideRC(new ushort[] { 1100, 1200, 1300, 1400, 1500, 1600, 1700, 1800 });
+                        var req = (mavlink_param_request_read_t)c.WaitFor((uint)MAVLINK_MSG_ID.PARAM_REQUEST_READ, 1).Single().data;
+                        Assert.Equal("FENCE_RADIUS", Encoding.ASCII.GetString(req.param_id).TrimEnd('\0'));
+                        var rc = (mavlink_rc_channels_override_t)c.WaitFor((uint)MAVLINK_MSG_ID.RC_CHANNELS_OVERRIDE, 1).Single().data;
+                        Assert.Equal(new ushort[] { 1100, 1500, 1800, 0 }, new[] { rc.chan1_raw, rc.chan5_raw, rc.chan8_raw, rc.chan9_raw });
+                    }
+                }
+                finally { link.Close(); }
+            }
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace Tests
 {
     public class MonitorTests
     {
-        static T Field<T>(object o, string name) =>
+        internal static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
         [Fact]

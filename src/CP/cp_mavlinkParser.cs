@@ -73,7 +73,7 @@ namespace FenmeTec.CP
                 var m = new MAVLinkMessage(pkt);
 
                 // CRC 검증
-                ushort sensedCrc = MavlinkCRC.crc_calculate(pkt, pkt.Length - 2);
+                ushort sensedCrc = MavlinkCRC.crc_calculate(pkt, pkt.Length - 2 - signatureSize);
 
                 // MAVLink1/2 모두 CRC에 CRC_EXTRA 추가 계산이 들어감
                 if (m.header == 0xFD || m.header == 0xFE)

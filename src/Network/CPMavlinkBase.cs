@@ -155,9 +155,8 @@ namespace FenmeTec.Network
         //전송
         private void sendMessage(MAVLink.MAVLINK_MSG_ID msgid, Object data, bool sign = false, byte sysid = 0xff, byte compid = 0xbe, int sequence = -1)
         {
-            // With no writable stream the message is dropped without error. A serial link never
-            // sets _stream, so on serial this method never sends.
-            if (_stream == null || !_stream.CanWrite) return;
+            // With no writable stream or open port the message is dropped without error.
+            if (IsCom ? _serialPort == null || !_serialPort.IsOpen : _stream == null || !_stream.CanWrite) return;
 
             MavlinkParse parser = new MavlinkParse();
             Byte[] sendData;
@@ -167,32 +166,32 @@ namespace FenmeTec.Network
         }
 
         /// <summary>
-        /// The channels argument is not read; every call sends the same fixed PWM values to system
-        /// 1, component 1.
+        /// Sends channels[0..17] as chan1..chan18 to system 1, component 1; a channel the array
+        /// does not hold is sent as 0.
         /// </summary>
-        public void OverrideRC(byte[] channels)
+        public void OverrideRC(ushort[] channels)
         {
             mavlink_rc_channels_override_t r = new mavlink_rc_channels_override_t();
             r.target_component = 1;
             r.target_system = 1;
-            r.chan1_raw = 1100;
-            r.chan2_raw = 1200;
-            r.chan3_raw = 1300;
-            r.chan4_raw = 1400;
-            r.chan5_raw = 1500;
-            r.chan6_raw = 1600;
-            r.chan7_raw = 1700;
-            r.chan8_raw = 1800;
-            r.chan9_raw = 1900;
-            r.chan10_raw = 1900;
-            r.chan11_raw = 1900;
-            r.chan12_raw = 1900;
-            r.chan13_raw = 1900;
-            r.chan14_raw = 1900;
-            r.chan15_raw = 1900;
-            r.chan16_raw = 1900;
-            r.chan17_raw = 1900;
-            r.chan18_raw = 1900;
+            r.chan1_raw = channels.ElementAtOrDefault(0);
+            r.chan2_raw = channels.ElementAtOrDefault(1);
+            r.chan3_raw = channels.ElementAtOrDefault(2);
+            r.chan4_raw = channels.ElementAtOrDefault(3);
+            r.chan5_raw = channels.ElementAtOrDefault(4);
+            r.chan6_raw = channels.ElementAtOrDefault(5);
+            r.chan7_raw = channels.ElementAtOrDefault(6);
+            r.chan8_raw = channels.ElementAtOrDefault(7);
+            r.chan9_raw = channels.ElementAtOrDefault(8);
+            r.chan10_raw = channels.ElementAtOrDefault(9);
+            r.chan11_raw = channels.ElementAtOrDefault(10);
+            r.chan12_raw = channels.ElementAtOrDefault(11);
+            r.chan13_raw = channels.ElementAtOrDefault(12);
+            r.chan14_raw = channels.ElementAtOrDefault(13);
+            r.chan15_raw = channels.ElementAtOrDefault(14);
+            r.chan16_raw = channels.ElementAtOrDefault(15);
+            r.chan17_raw = channels.ElementAtOrDefault(16);
+            r.chan18_raw = channels.ElementAtOrDefault(17);
             sendMessage(MAVLINK_MSG_ID.RC_CHANNELS_OVERRIDE, r);
         }
         /// <summary>
@@ -208,7 +207,7 @@ namespace FenmeTec.Network
             Array.Copy(buf, cp, len);
             // The request is sent with index -1, which asks for the parameter by name instead of
             // by index.
-            mavlink_param_request_read_t r = new mavlink_param_request_read_t(-1, 1, 1, cp);
+            mavlink_param_request_read_t r = new mavlink_param_request_read_t(-1, targetID, targetComp, cp);
 
             sendMessage(MAVLink.MAVLINK_MSG_ID.PARAM_REQUEST_READ,
                 r,
@@ -291,10 +290,11 @@ namespace FenmeTec.Network
         {
             if (this._running)
             {
-                // The lock is taken after the _running check, so two threads passing the check
-                // together can both run this block and raise OnClosed twice.
+                // _running is checked again under the lock, so of two threads passing the check
+                // together only the first runs this block.
                 lock (this)
                 {
+                    if (!this._running) return;
                     this._running = false;
 
                     if (this._thread != null)

@@ -57,16 +57,17 @@ namespace FenmeTec.Network
                     target_system = sysid,
                     target_component = compid,
                     command = (ushort)MAV_CMD.WAYPOINT,
-                    current = (byte)n,
-                    autocontinue = (byte)n,
+                    seq = (ushort)n,
+                    current = (byte)(n == 0 ? 1 : 0),
+                    autocontinue = 1,
                     frame = 6,
-                    param1 = _locations[n].lat,
-                    param2 = _locations[n].lon,
-                    param3 = n * 10,
+                    param1 = 0,
+                    param2 = 0,
+                    param3 = 0,
                     param4 = 0,
                     x = _locations[n].lat,
                     y = _locations[n].lon,
-                    z = n * 10
+                    z = _locations[n].alt
                 };
                 MavlinkUtil.StructureToByteArray(p);
                 MavlinkParse parser = new MavlinkParse();

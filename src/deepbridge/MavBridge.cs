@@ -297,7 +297,7 @@ namespace deepbridge{
                 _call_count = 0;
             }
 
-            _update_timer.Interval = 100;
+            _update_timer.Interval = Math.Min(_update_timer.Interval, 100);
         }
 
         private void processTextLength(TextBox textbox, string append_text){
@@ -307,6 +307,7 @@ namespace deepbridge{
 
         public void ChangeBaud(int baud){
             _mavcom.ChangeBaud(baud);
+            _baud = baud;
         }
 
         public bool Start(string host, int port, string com, int baud){
