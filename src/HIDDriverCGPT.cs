@@ -50,7 +50,7 @@ namespace FenmeTec
         /// </summary>
         public static List<SharpDX.DirectInput.DeviceInstance> GetDevices()
         {
-            DirectInput dt = new DirectInput();
+            using DirectInput dt = new DirectInput();
             List<DeviceInstance> tmp = new List<DeviceInstance>();
             foreach (DeviceInstance device in dt.GetDevices()) {
                 if(devStrings.Contains(device.ProductName))
@@ -73,8 +73,9 @@ namespace FenmeTec
         }
         public void StartHid(DeviceInstance device)
         {
+            Release();
             _directInput = new DirectInput();
-            _joystick = new Joystick(_directInput, device.ProductGuid);
+            _joystick = new Joystick(_directInput, device.InstanceGuid);
             _joystick.Acquire();
         }
         public bool IsDevice {
@@ -148,14 +149,14 @@ namespace FenmeTec
         }
         /// <summary>
         /// Polls, then builds 19 channels: four sticks, a fifth that repeats the X axis, then
-        /// buttons 1 to 14. Button 0 is never sent.
+        /// buttons 1 to 14. Button 0 is never sent. With no state yet every channel is 0.
         /// </summary>
         public ushort[] GetChannels()
         {
             update();
 
             return new ushort[]
-                 {Ail,Ele,Thr,Rud,getStick(_state.X),
+                 {Ail,Ele,Thr,Rud,Ail,
                     GetSW(1),GetSW(2),GetSW(3),GetSW(4),GetSW(5),GetSW(6),GetSW(7),GetSW(8),GetSW(9),GetSW(10),GetSW(11),GetSW(12),GetSW(13),GetSW(14)};
         }
 

@@ -39,6 +39,9 @@ namespace Tests
                 form.Controls.Add(list);
                 form.Show();
                 var net = new Net { ViewWSLConsole = box, ViewParamTree = list };
+                list.Enabled = false;
+                bool offUiThread = false;
+                list.EnabledChanged += (s, e) => offUiThread |= list.InvokeRequired;
                 bool started = false;
                 net.Wsl.OnSITLStarted += (s, e) => started = true;
                 net.WSLStart();
@@ -46,6 +49,7 @@ namespace Tests
                 {
                     Assert.True(Support.WaitUntil(() => started && box.Text.Contains("source_system=255"), 30000), box.Text);
                     Assert.True(Support.WaitUntil(() => list.Enabled && CPTcpIP.GetListeningPorts().Contains(5762)));
+                    Assert.False(offUiThread, "the link's connect event changed the list off the UI thread");
                     Support.WaitUntil(() => net.Wsl.IsStarted);
 
                     net.Wsl.Command("param set FENCE_RADIUS 150");
@@ -74,6 +78,7 @@ namespace Tests
             try
             {
                 var hid = new HIDDriverCGPT();
+                Assert.All(hid.GetChannels(), c => Assert.Equal(0, c));   // no device started yet
                 var dev = HIDDriverCGPT.GetDevices().Single();
                 Assert.True(hid.StartWithName(dev.InstanceName));
                 var ch = hid.GetChannels();

@@ -50,7 +50,7 @@ namespace Consoletest {
             if(IsStarted){
                 if(_writer.BaseStream.CanWrite){
 
-                    _writer.WriteLine(cmd);
+                    bash(cmd);
                 }
             }
         }

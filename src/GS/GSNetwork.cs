@@ -118,17 +118,17 @@ namespace FenmeTec.GS
         }
 
         /// <summary>
-        /// Raised on the I/O or timer thread, not the UI thread. ViewParamTree must be set before
-        /// any link event.
+        /// Raised on the I/O or timer thread, not the UI thread, so the change is posted to the
+        /// list's thread. ViewParamTree must be set before any link event.
         /// </summary>
         private void _mav_OnClosed(object? sender, EventArgs e)
         {
-            ViewParamTree.Enabled = false;
+            ViewParamTree.BeginInvoke(new Action(() => ViewParamTree.Enabled = false));
         }
 
         private void _mav_OnConnected(object? sender, EventArgs e)
         {
-            ViewParamTree.Enabled = true;
+            ViewParamTree.BeginInvoke(new Action(() => ViewParamTree.Enabled = true));
         }
 
         private void _wsl_OnSITLStarted(object? sender, EventArgs e)

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -60,7 +61,12 @@ namespace SharpDX.DirectInput
     {
         JoystickState _state = new JoystickState();
 
-        public Joystick(DirectInput directInput, Guid deviceGuid) { }
+        // A device is opened by the instance GUID that GetDevices lists, as DirectInput does.
+        public Joystick(DirectInput directInput, Guid deviceGuid)
+        {
+            if (!directInput.GetDevices().Any(d => d.InstanceGuid == deviceGuid))
+                throw new InvalidOperationException("DIERR_DEVICENOTREG: no device has this instance GUID");
+        }
 
         public void Acquire() { }
         public void Unacquire() { }
