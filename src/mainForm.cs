@@ -120,11 +120,13 @@ namespace FenmeTec
       void saveWinSettings()
       {
          var set = Properties.Settings.Default;
+         // A minimized window's bounds lie off screen, so the bounds it would be restored to are kept.
+         var bounds = this.WindowState == FormWindowState.Minimized ? this.RestoreBounds : this.Bounds;
 
-         set.window_top = this.Top;
-         set.window_left = this.Left;
-         set.window_width = this.Width;
-         set.window_height = this.Height;
+         set.window_top = bounds.Top;
+         set.window_left = bounds.Left;
+         set.window_width = bounds.Width;
+         set.window_height = bounds.Height;
 
          set.split1_width = __split1.SplitterDistance;
          set.split2_width = __split2.SplitterDistance;
@@ -213,7 +215,7 @@ namespace FenmeTec
              File.WriteAllText(filePath, conf);
           }
 
-          Process gProc = new Process();
+          using Process gProc = new Process();
           // The path is quoted so a user profile folder containing spaces stays a single argument.
           string arg = "/c code " + "\"" + filePath + "\"";
 

@@ -35,6 +35,11 @@ namespace Tests
                 Assert.True(Support.WaitUntil(() => list.Items.Count == 3));
                 Assert.Equal(new[] { "1", "2", "3" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
                 Assert.Equal("Vandi Link Serial3", list.Items[2].SubItems[2].Text);
+
+                // '-' shrinks the font down to the smallest size and no further.
+                var keyPress = typeof(Control).GetMethod("OnKeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                for (int i = 0; i < 12; i++) keyPress.Invoke(list, new object[] { new KeyPressEventArgs('-') });
+                Assert.Equal(1f, list.Font.Size);
                 form.Close();
             }
             Environment.SetEnvironmentVariable("FENMETEC_WMI_PORTS", null);
@@ -106,18 +111,21 @@ namespace Tests
             Support.InitGlobals();
             FenmeTec.Properties.Settings.Default.last_version = "0.0.0.1";
             int shown = 0;
-            var closer = new System.Windows.Forms.Timer { Interval = 50 };
-            closer.Tick += (s, e) =>
-            {
-                foreach (var f in Application.OpenForms.OfType<ChangelogForm>().ToList()) { shown++; f.Close(); }
-            };
-            closer.Start();
+            var seen = new HashSet<Form>();
             var dock = new MainDock();
+            EventHandler close = (s, e) =>
+            {
+                // Closing the dialog gives the main window back its focus, which activates it again.
+                foreach (var f in Application.OpenForms.OfType<ChangelogForm>().Where(seen.Add).ToList()) { shown++; f.Close(); if (shown == 1) Activate(dock); }
+            };
+            // Two closers: a timer does not tick while its own handler runs, and a dialog opened there needs closing too.
+            var closers = new[] { new System.Windows.Forms.Timer { Interval = 50 }, new System.Windows.Forms.Timer { Interval = 50 } };
+            foreach (var t in closers) { t.Tick += close; t.Start(); }
             dock.Show();
             Activate(dock);
             Activate(dock);
-            Support.WaitUntil(() => false, 200);
-            closer.Stop();
+            Support.WaitUntil(() => false, 300);
+            foreach (var t in closers) t.Stop();
             dock.Close();
             Assert.Equal(1, shown);
             Assert.Equal(Version, FenmeTec.Properties.Settings.Default.last_version);

@@ -32,8 +32,8 @@ namespace Tests
                 bridges.SelectedItem = "Serial6";           // the dock named Serial6 is bridge 4
                 dir.SelectedIndex = 0;                      // COM->SITL
 
-                var hb = Support.Frame(MAVLINK_MSG_ID.HEARTBEAT, new mavlink_heartbeat_t { type = 2 });
-                for (int i = 0; i < 3; i++) { r.Far.Write(hb, 0, hb.Length); r.Far.Flush(); Thread.Sleep(30); }
+                byte[] Hb(byte type) => Support.Frame(MAVLINK_MSG_ID.HEARTBEAT, new mavlink_heartbeat_t { type = type });
+                for (byte t = 1; t <= 3; t++) { var hb = Hb(t); r.Far.Write(hb, 0, hb.Length); r.Far.Flush(); Thread.Sleep(30); }
                 var pv = Support.Frame(MAVLINK_MSG_ID.PARAM_VALUE, new mavlink_param_value_t { param_value = 1, param_id = new byte[16] });
                 r.Peer.GetStream().Write(pv, 0, pv.Length);
 
@@ -42,11 +42,13 @@ namespace Tests
                 Assert.Single(rows.Items);
                 Assert.Equal(new[] { "1", "HEARTBEAT", "3", "0" }, rows.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
 
-                // Selecting the row shows the fields of the next message with that id.
+                // Selecting the row shows the fields of its newest message, then of each new one.
                 rows.Items[0].Selected = true;
-                r.Far.Write(hb, 0, hb.Length); r.Far.Flush();
                 var text = Field<TextBox>(mon, "__msg_textBox");
-                Assert.True(Support.WaitUntil(() => text.Text.Contains("type: 2")));
+                Assert.Contains("type: 3", text.Text);
+                var next = Hb(6);
+                r.Far.Write(next, 0, next.Length); r.Far.Flush();
+                Assert.True(Support.WaitUntil(() => text.Text.Contains("type: 6")));
                 form.Close();
             }
         }
@@ -72,6 +74,9 @@ namespace Tests
                 bridges.SelectedIndex = 0;
                 form.Close();
             }
+            // The closed panel no longer hears from the bridge it watched last.
+            var last = (EventHandler)typeof(MavBridge).GetField("OnMavlinkParsed", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_global.mavBridge[5]);
+            Assert.Null(last);
         }
 
         [Fact]
@@ -122,6 +127,30 @@ namespace Tests
                 }
                 finally { serial.Close(); CPSerial.ConsoleView = null; }
                 Assert.False(serial.IsConnected);
+            }
+        }
+
+        [Fact]
+        public void ConsoleViewShowsARateMissingFromItsListAndKeepsIt()
+        {
+            Support.InitGlobals();
+            var settings = FenmeTec.Properties.Settings.Default;
+            int kept = settings.console_baud;
+            using (var pty = new PtyPair())
+            using (var form = new Form())
+            {
+                var view = new CVConsole();
+                form.Controls.Add(view);
+                form.Show();
+                settings.console_baud = 250000;
+                Assert.True(_global.Serial.Connect(pty.Port, settings.console_baud), _global.Serial.LastError);
+                try
+                {
+                    Assert.Equal("250000", MonitorTests.Field<ComboBox>(view, "__baud").Text);
+                    Assert.Equal(250000, _global.Serial.Baud);
+                    Assert.Equal(250000, settings.console_baud);
+                }
+                finally { _global.Serial.Close(); settings.console_baud = kept; settings.Save(); }
             }
         }
 

@@ -60,10 +60,12 @@ namespace FenmeTec.DockerForm
             var fileName = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "qualano.mdi.config");                
             __dockPanel.SaveAsXml(fileName);
 
-            Properties.Settings.Default.window_left = Left;
-            Properties.Settings.Default.window_top = Top;
-            Properties.Settings.Default.window_width = Width;
-            Properties.Settings.Default.window_height = Height;
+            // A minimized window's bounds lie off screen, so the bounds it would be restored to are kept.
+            var bounds = WindowState == FormWindowState.Minimized ? RestoreBounds : Bounds;
+            Properties.Settings.Default.window_left = bounds.Left;
+            Properties.Settings.Default.window_top = bounds.Top;
+            Properties.Settings.Default.window_width = bounds.Width;
+            Properties.Settings.Default.window_height = bounds.Height;
             Properties.Settings.Default.Save();
 
         }
@@ -228,7 +230,7 @@ namespace FenmeTec.DockerForm
 
         private void __qualanoToolToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            FormImage f = new FormImage();
+            using FormImage f = new FormImage();
 		    f.ShowDialog();
         }
 
@@ -241,12 +243,13 @@ namespace FenmeTec.DockerForm
         {
             var version = _ResolveRuntimeVersion();
             // Any version string that differs from the stored one, newer or older, shows the
-            // changelog once. The new string is then saved, so later activations skip it.
+            // changelog once. The new string is saved first, so the activation that follows the
+            // dialog's closing and later ones skip it.
             if (version.ToString() != Properties.Settings.Default.last_version)
             {
-                ShowChangelog();
                 Properties.Settings.Default.last_version = version.ToString();
                 Properties.Settings.Default.Save();
+                ShowChangelog();
             }
             Text = $"QualaNo Gate {version}";
         }

@@ -19,6 +19,9 @@ namespace FenmeTec.Serial
             {
                 _global.Serial.OnConnected += Serial_OnConnected;
                 _global.Serial.OnClosed += Serial_OnClosed;
+                // The serial object outlives this control, so a disposed control stops following it.
+                var serial = _global.Serial;
+                Disposed += (s, e) => { serial.OnConnected -= Serial_OnConnected; serial.OnClosed -= Serial_OnClosed; };
             }
             CPSerial.ConsoleView = __textBox;   // 이 폼이 locate되면 콘솔 뷰로 등록
         }
@@ -37,9 +40,9 @@ namespace FenmeTec.Serial
             else { action(); }
         }
         /// <summary>
-        /// Setting SelectedIndex fires __baud_SelectedIndexChanged. When an item matches, that
-        /// handler saves the setting and leaves the port alone because its baud already equals the
-        /// value.
+        /// Setting SelectedIndex fires __baud_SelectedIndexChanged. A rate not in the list is added
+        /// first, so an item always matches; that handler saves the setting and leaves the port
+        /// alone because its baud already equals the value.
         /// </summary>
         void Serial_OnConnected(object sender, EventArgs e)
         {
@@ -59,7 +62,7 @@ namespace FenmeTec.Serial
                             break;
                         }
                     }
-                    __baud.SelectedIndex = index;
+                    if (__baud.Text != baud.ToString()) __baud.SelectedIndex = __baud.Items.Add(baud.ToString());
                     __connect_button.Text = "끊기";
                     this.Enabled = true;
                 }

@@ -49,7 +49,7 @@ namespace FenmeTec.GS.UIControl
             if (e.KeyChar == '+')
                 this.Font = new Font(this.Font.FontFamily, this.Font.Size + 1, this.Font.Style);
             else if (e.KeyChar == '-')
-                this.Font = new Font(this.Font.FontFamily, this.Font.Size - 1, this.Font.Style);
+                this.Font = new Font(this.Font.FontFamily, Math.Max(1, this.Font.Size - 1), this.Font.Style);
         }
         private bool _lock_column_event = true;
         protected override void OnColumnWidthChanged(ColumnWidthChangedEventArgs e)
@@ -93,11 +93,11 @@ namespace FenmeTec.GS.UIControl
             }
             else if (e.Button == MouseButtons.Right)
             {
-                // The menu is built on every right-click and is not disposed here.
-                ContextMenuStrip cms = new ContextMenuStrip();
-
                 if (this.SelectedItems.Count == 0)
                     return;
+
+                // The menu is built on every right-click and is not disposed here.
+                ContextMenuStrip cms = new ContextMenuStrip();
 
                 // A port in use offers only disconnect; every bridge and console entry is left
                 // out.

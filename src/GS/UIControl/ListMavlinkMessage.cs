@@ -65,14 +65,13 @@ namespace FenmeTec.GS.UIControl
                 }
             }
             /// <summary>
-            /// Peek returns the oldest queued message, not the newest, and throws on an empty
-            /// queue.
+            /// The newest queued message; throws on an empty queue.
             /// </summary>
             public MAVLinkMessage LastMessage
             {
                 get
                 {
-                    return _mesages.Peek();
+                    return _mesages.Last();
                 }
             }
             Queue<MAVLinkMessage> _mesages = new Queue<MAVLinkMessage>();
@@ -169,7 +168,7 @@ namespace FenmeTec.GS.UIControl
 
         public void Clear()
         {
-            lock (_views)
+            lock (_messages)
             {
                 __listView.Items.Clear();
                 __msg_textBox.Clear();
@@ -202,7 +201,7 @@ namespace FenmeTec.GS.UIControl
                 {
                     return;
                 }
-                lock (m)
+                lock (_messages)
                 {
 
                     // Messages arriving while 1000 are already waiting are dropped and never
@@ -250,7 +249,8 @@ namespace FenmeTec.GS.UIControl
             lock (_messages)
             {
                 // Drains the queue, then calls update() to schedule a list refresh on the UI
-                // thread; the thread clears _running on exit so the next event starts a new one.
+                // thread; _running is cleared before the lock is released, so a message queued
+                // after the drain starts a new thread.
                 while (_running && _messages.Count > 0)
                 {
                     var msg = _messages.Dequeue();
@@ -292,8 +292,8 @@ namespace FenmeTec.GS.UIControl
 
                 // update
                 update();
+                _running = false;
             }
-            _running = false;
         }
 
         /// <summary>
@@ -306,7 +306,7 @@ namespace FenmeTec.GS.UIControl
             if (!___isUpdating)
             {
                 ___isUpdating = true;
-                lock (__listView.Items)
+                lock (_messages)
                 {
                     _isStart = false;
                     __listView.BeginUpdate();
@@ -459,6 +459,7 @@ namespace FenmeTec.GS.UIControl
 
                 var obj = select_item.mav_history.LastMessage.data;
                 var msg = select_item.mav_history.LastMessage;
+                __msg_textBox.Text = ConvertStructToText(obj, "");
 
                 if (_selected_Msg != null)
                 {
@@ -495,6 +496,7 @@ namespace FenmeTec.GS.UIControl
             {
                 components.Dispose();
             }
+            foreach (var bridge in _global.mavBridge) bridge.OnMavlinkParsed -= ListMavlinkMessage_OnMavlinkParsed;
             base.Dispose(disposing);
         }
 
