@@ -18,7 +18,7 @@ public class cp_SystemMonitor{
 
     private TimeSpan lastTotalProcessorTime;
 
-    private int _phyprocessorCount;
+    private int _physicalCoreCount;
     public cp_SystemMonitor() {
         currentProcess = Process.GetCurrentProcess();
         currentProcess.Refresh();;
@@ -30,7 +30,7 @@ public class cp_SystemMonitor{
         // time since process start.
         lastTotalProcessorTime = currentProcess.TotalProcessorTime;
 
-        _phyprocessorCount = GetPhysicalCoreCount();
+        _physicalCoreCount = GetPhysicalCoreCount();
     }
 
     public static int GetPhysicalCoreCount()
@@ -64,25 +64,25 @@ public class cp_SystemMonitor{
     private void UpdateCPUUsage() {
         DateTime currentTime = DateTime.Now;
         TimeSpan totalProcessorTime = currentProcess.TotalProcessorTime;
-        double cpuUsedMs = 0;
+        double cpuUsage = 0;
 
         // Divides by physical cores rather than logical processors. Example: 400 ms of CPU over a
         // 1000 ms interval on 4 cores gives 10%; with hyperthreading, a fully loaded process can
         // read above 100%.
-        if( _phyprocessorCount > 0) {
+        if( _physicalCoreCount > 0) {
 
-            cpuUsedMs = (totalProcessorTime - lastTotalProcessorTime).TotalMilliseconds /
+            cpuUsage = (totalProcessorTime - lastTotalProcessorTime).TotalMilliseconds /
                                         (currentTime - lastSampleTime).TotalMilliseconds /
-                                        _phyprocessorCount * 100;
+                                        _physicalCoreCount * 100;
         }
         else {
 
-            cpuUsedMs = (totalProcessorTime - lastTotalProcessorTime).TotalMilliseconds /
+            cpuUsage = (totalProcessorTime - lastTotalProcessorTime).TotalMilliseconds /
                                         (currentTime - lastSampleTime).TotalMilliseconds /
                                         Environment.ProcessorCount * 100;
         }
 
-            cpuUsages.Enqueue((float)cpuUsedMs);
+            cpuUsages.Enqueue((float)cpuUsage);
         if (cpuUsages.Count > 5) {
             cpuUsages.Dequeue();
         }

@@ -31,7 +31,7 @@ namespace FenmeTec.Bridge
 
                 // The bridge writes its console output and rate into these controls.
                 _global.mavBridge[ID].ConsoleView = this.__textBox;
-                _global.mavBridge[ID].FPSView = this.__label;
+                _global.mavBridge[ID].RateView = this.__label;
 
                 // Windows > Reset disposes this panel while the bridge lives on, so it stops calling it.
                 var bridge = _global.mavBridge[ID];
@@ -41,7 +41,7 @@ namespace FenmeTec.Bridge
 
         public int ID { get; set; }
         public TextBox ConsoleView => __textBox;
-        public Label FPSView => __label;
+        public Label RateView => __label;
 
         public event EventHandler OnConnected;
         public event EventHandler OnDisconnected;

@@ -31,30 +31,30 @@ namespace FenmeTec.CP
             for (int i = 0; i < n; i++)
                 _buffer.Add(data[i]);
 
-            int i2 = 0;
+            int pos = 0;
 
-            // Bytes before i2 are consumed. A partial packet at the tail stays buffered for the
+            // Bytes before pos are consumed. A partial packet at the tail stays buffered for the
             // next call.
-            while (i2 < _buffer.Count)
+            while (pos < _buffer.Count)
             {
                 // v2/v1 시작 바이트 0xFD / 0xFE만 시그니처로 사용 (고속 스캔)
-                if (_buffer[i2] != 0xFD && _buffer[i2] != 0xFE)
+                if (_buffer[pos] != 0xFD && _buffer[pos] != 0xFE)
                 {
-                    i2++;
+                    pos++;
                     continue;
                 }
 
-                int remain = _buffer.Count - i2;
+                int remain = _buffer.Count - pos;
                 // Waits for at least 6 bytes so the length and flag bytes after the start byte can
                 // be read.
                 if (remain < 6) // 최소 헤더~CRC까지의 대략적인 길이 확보 전이면 대기
                     break;
 
-                byte magic = _buffer[i2];
-                byte payloadLen = _buffer[i2 + 1];
+                byte magic = _buffer[pos];
+                byte payloadLen = _buffer[pos + 1];
 
                 // incompat_flags은 MAVLink2에만 존재.
-                int incompatFlags = (magic == 0xFD) ? _buffer[i2 + 2] : 0;
+                int incompatFlags = (magic == 0xFD) ? _buffer[pos + 2] : 0;
 
                 // MAVLink2 헤더 길이: 1(magic) + 9 + payloadLen + 2(crc) + sig
                 int headerSize = (magic == 0xFD) ? 9 : 5;
@@ -67,30 +67,30 @@ namespace FenmeTec.CP
                     break; // 전체 패킷 도착 전이면 대기
 
                 // span/bytes materialization 1회 (List -> 연속 버퍼 접근)
-                var span = CollectionsMarshal.AsSpan(_buffer).Slice(i2, pktLen);
+                var span = CollectionsMarshal.AsSpan(_buffer).Slice(pos, pktLen);
                 byte[] pkt = span.ToArray(); // MAVLinkMessage 생성자가 byte[]를 요구하므로 1회 복제 불가피
 
                 var m = new MAVLinkMessage(pkt);
 
                 // CRC 검증
-                ushort sensedCrc = MavlinkCRC.crc_calculate(pkt, pkt.Length - 2 - signatureSize);
+                ushort calcCrc = MavlinkCRC.crc_calculate(pkt, pkt.Length - 2 - signatureSize);
 
                 // MAVLink1/2 모두 CRC에 CRC_EXTRA 추가 계산이 들어감
                 if (m.header == 0xFD || m.header == 0xFE)
                 {
                     // The per-message CRC extra byte is folded in after the frame bytes.
-                    sensedCrc = MavlinkCRC.crc_accumulate(
+                    calcCrc = MavlinkCRC.crc_accumulate(
                         MavlinkUtil.GetMessageInfo(MAVLINK_MESSAGE_INFOS, m.msgid).crc,
-                        sensedCrc
+                        calcCrc
                     );
                 }
 
-                if (m.crc16 == sensedCrc)
+                if (m.crc16 == calcCrc)
                 {
                     result.Add(m);
                     // On a match the whole packet is consumed. On a mismatch only one byte is
                     // skipped, so a false start byte cannot hide a real packet behind it.
-                    i2 += pktLen;
+                    pos += pktLen;
                     badCRC = 0;
                 }
                 else
@@ -98,7 +98,7 @@ namespace FenmeTec.CP
                     badCRC++;
 
                     // 다음 시그니처 1바이트 이동 (링버퍼/List 재할당 방식에서도 O(1)에 가깝게 유지)
-                    i2++;
+                    pos++;
                 }
 
                 // 기존 정책 유지: bad CRC가 계속 쌓이면 버퍼 초기화
@@ -112,8 +112,8 @@ namespace FenmeTec.CP
             }
 
             // 처리된 구간 제거 (GC 압력 감소: List<byte>는 RemoveRange가 memmove 기반)
-            if (i2 > 0)
-                _buffer.RemoveRange(0, i2);
+            if (pos > 0)
+                _buffer.RemoveRange(0, pos);
 
             return result;
         }

@@ -212,9 +212,9 @@ namespace FenmeTec.DockerForm
 		{
 			get { return _bridge.ConsoleView; }
 		}
-		public Label FPSView
+		public Label RateView
 		{
-			get { return _bridge.FPSView; }
+			get { return _bridge.RateView; }
 		}
 
 		public int ID

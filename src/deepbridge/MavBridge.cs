@@ -13,8 +13,8 @@ namespace deepbridge{
     /// OnMavlinkParsed.
     /// </summary>
     public class MavBridge{
-        public class MyEventArgs : EventArgs{
-            public MyEventArgs(int id){
+        public class BridgeEventArgs : EventArgs{
+            public BridgeEventArgs(int id){
                 ID = id;
             }
             public int ID{ get; set; }
@@ -31,7 +31,7 @@ namespace deepbridge{
         }
 
         public TextBox ConsoleView{ get; set; }
-        public System.Windows.Forms.Label FPSView { get; set; }
+        public System.Windows.Forms.Label RateView { get; set; }
         public FenmeTec.DockerForm.BridgeDockBase BridgeDock { get; set; }
 
 
@@ -88,7 +88,7 @@ namespace deepbridge{
         private CPMavlinkTCP _mavtcp = new CPMavlinkTCP();
         private DateTime _lastConsoleTime  = DateTime.Now;
         private Thread _thread_mavtcpmsg;
-        private Thread _thread_mavlinkmsg;
+        private Thread _thread_mavcommsg;
 
         private int _mavcom_size = 0;
 
@@ -114,8 +114,8 @@ namespace deepbridge{
         private int max_com = 0;
 
         public MavBridge(int id){
-            _mavcom.OnMavlinkParsed += _mavlink_OnMavlinkParsed;
-            _mavcom.OnClosed        += _mavlink_OnClosed;
+            _mavcom.OnMavlinkParsed += _mavcom_OnMavlinkParsed;
+            _mavcom.OnClosed        += _mavcom_OnClosed;
 
             _mavtcp.OnClosed += _mavtcp_OnClosed;
             _mavtcp.OnByteDataReceived += _mavtcp_OnByteDataReceived;
@@ -127,12 +127,12 @@ namespace deepbridge{
 
             _thread_mavtcpmsg = new Thread( thread_mavtcpparsed);
             _thread_mavtcpmsg.IsBackground = true;
-            _thread_mavlinkmsg = new Thread( thread_mavlinkparsed);
-            _thread_mavlinkmsg.IsBackground = true;
+            _thread_mavcommsg = new Thread( thread_mavcomparsed);
+            _thread_mavcommsg.IsBackground = true;
 
         }
 
-        private DateTime _mavx_updated  = DateTime.Now;
+        private DateTime _mavcom_updated  = DateTime.Now;
         private void _mavcom_OnByteDataReceived(object sender, EventArgs e){
         
             // Serial data with no TCP peer ends the bridge.
@@ -148,14 +148,14 @@ namespace deepbridge{
 
 
             DateTime now_time = DateTime.Now;
-            TimeSpan diff = now_time - _mavx_updated;
+            TimeSpan diff = now_time - _mavcom_updated;
             _mavcom_size += pArgs.size;
             // Logs at most one line every 500 ms; the size shown is of the current chunk only.
             if(diff.TotalMilliseconds > 500)
             {
                 string str = String.Format("com->sitl: {0}\r\n", pArgs.size);
-                processTextLength(ConsoleView, str);
-                _mavx_updated = now_time;
+                appendConsole(ConsoleView, str);
+                _mavcom_updated = now_time;
             }
         }
 
@@ -184,7 +184,7 @@ namespace deepbridge{
                                                                                 DateTime.Now.Minute,
                                                                                 DateTime.Now.Second);
 
-                            processTextLength(ConsoleView, 
+                            appendConsole(ConsoleView, 
                                            time + "SIM->" + Uart + ": " + msg.msgtypename + "(" + msg.Length.ToString() + ")\r\n");
 
                         }
@@ -201,7 +201,7 @@ namespace deepbridge{
         }
 
 
-        private void thread_mavlinkparsed(){
+        private void thread_mavcomparsed(){
             int count = 0; 
             while(_running){
                 if(_mavcom.Count > 0){
@@ -215,7 +215,7 @@ namespace deepbridge{
                             string time = string.Format("[{0:00}:{1:00}:{2:00}] ", DateTime.Now.Hour,
                                                                                 DateTime.Now.Minute,
                                                                                 DateTime.Now.Second);
-                            processTextLength(ConsoleView, 
+                            appendConsole(ConsoleView, 
                                         time + Uart + "-->SIM: " + msg.msgtypename + "(" + msg.Length.ToString() + ")\r\n");
                         }
 
@@ -231,16 +231,16 @@ namespace deepbridge{
             }            
         }
 
-        private void _mavlink_OnMavlinkParsed(object sender, EventArgs e){
+        private void _mavcom_OnMavlinkParsed(object sender, EventArgs e){
             // Restarts the serial parse thread if it has died while the bridge is still running.
-            if(_thread_mavlinkmsg != null && _thread_mavlinkmsg.IsAlive == false && _running){
-                _thread_mavlinkmsg = new Thread( thread_mavlinkparsed);
-                _thread_mavlinkmsg.IsBackground = true;
-                _thread_mavlinkmsg.Start();
+            if(_thread_mavcommsg != null && _thread_mavcommsg.IsAlive == false && _running){
+                _thread_mavcommsg = new Thread( thread_mavcomparsed);
+                _thread_mavcommsg.IsBackground = true;
+                _thread_mavcommsg.Start();
             }
         }
 
-        private void _mavlink_OnClosed(object sender, EventArgs e){
+        private void _mavcom_OnClosed(object sender, EventArgs e){
             try{
                 Close(false);
             }
@@ -288,8 +288,8 @@ namespace deepbridge{
                         try { ConsoleTextPump.AppendTrimmed(view, pending, _max_textlen, _rem_textlen); }
                         catch { }
                     }
-                    if(FPSView != null && FPSView.IsDisposed == false){
-                        FPSView.Text = RateText;
+                    if(RateView != null && RateView.IsDisposed == false){
+                        RateView.Text = RateText;
                     }
                 };
                 view.BeginInvoke(act);
@@ -300,7 +300,7 @@ namespace deepbridge{
             _update_timer.Interval = Math.Min(_update_timer.Interval, 100);
         }
 
-        private void processTextLength(TextBox textbox, string append_text){
+        private void appendConsole(TextBox textbox, string append_text){
             _call_count++;
             _console.Add(append_text);
         }
@@ -343,7 +343,7 @@ namespace deepbridge{
             URL      = host;
             Uart     = com;
             if(OnConnected != null){
-                MyEventArgs e = new MyEventArgs(ID);
+                BridgeEventArgs e = new BridgeEventArgs(ID);
                 OnConnected(this, e);
                 runOnConsoleView(()=>{
                     if(BridgeDock != null) BridgeDock.Enabled = true;
@@ -356,9 +356,9 @@ namespace deepbridge{
              _thread_mavtcpmsg.IsBackground = true;
             _thread_mavtcpmsg.Start();
 
-            _thread_mavlinkmsg = new Thread( thread_mavlinkparsed);
-             _thread_mavlinkmsg.IsBackground = true;
-            _thread_mavlinkmsg.Start();
+            _thread_mavcommsg = new Thread( thread_mavcomparsed);
+             _thread_mavcommsg.IsBackground = true;
+            _thread_mavcommsg.Start();
 
             _update_timer.Interval = 100;
             _update_timer.Start();
