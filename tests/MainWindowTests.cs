@@ -69,7 +69,7 @@ namespace Tests
             Assert.Equal(DockState.DockLeft, docks.ComDevice.DockState);
             Assert.Equal(new[] { "Serial0", "Serial1", "Serial2", "Serial5", "Serial6", "Serial7" }, docks.Bridges.Select(b => b.Text));
             Assert.All(docks.Bridges, b => Assert.Equal(DockState.Document, b.DockState));
-            Assert.Equal(DockState.Document, docks.ConsoleVIew.DockState);
+            Assert.Equal(DockState.Document, docks.ConsoleView.DockState);
             Assert.Equal(DockState.DockRightAutoHide, docks.MavlinkMonitor.DockState);
             Assert.StartsWith("QualaNo Gate " + Version, first.Text);
 

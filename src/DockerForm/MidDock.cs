@@ -558,17 +558,17 @@ namespace FenmeTec.DockerForm
     {
         public BridgeDockBase[] Bridges = new BridgeDockBase[6];
         public ComDeviceDock ComDevice = new ComDeviceDock();
-        public ConsoleDock ConsoleVIew = new ConsoleDock();
+        public ConsoleDock ConsoleView = new ConsoleDock();
         public DockContent MavlinkMonitor = new DockContent();
         private DockPanel __dockPanel = null;
 
         public List<DockContent> Children = new List<DockContent>();
 
-        private Form ___me;
+        private Form _me;
         public MyMdiDocks(Form me,DockPanel panel)
         {
             __dockPanel = panel;
-            ___me = me;
+            _me = me;
 
         }
         /// <summary>
@@ -625,10 +625,10 @@ namespace FenmeTec.DockerForm
             ComDevice.IsHidden = false;
 
             // 2. Console
-            ConsoleVIew = new ConsoleDock();
-            ConsoleVIew.Name = "Console";
-            ConsoleVIew.Text = "Console";
-            Children.Add(ConsoleVIew);
+            ConsoleView = new ConsoleDock();
+            ConsoleView.Name = "Console";
+            ConsoleView.Text = "Console";
+            Children.Add(ConsoleView);
 
             
             // 3. Bridge 포트
@@ -733,7 +733,7 @@ namespace FenmeTec.DockerForm
                 if (!ch.IsHandleCreated)
                 {
                     var newcon = Activator.CreateInstance(ch.GetType());
-                    ((DockContent)newcon).MdiParent = ___me;
+                    ((DockContent)newcon).MdiParent = _me;
                     ((DockContent)newcon).Show(__dockPanel);
                     ((DockContent)newcon).DockState = getDefaultState(((Form)newcon).Text.ToLower());
                     ((Form)newcon).FormClosing += Mdi_FormClosing;
@@ -745,7 +745,7 @@ namespace FenmeTec.DockerForm
                     // 닫혀 있는 창 열기
                     if (ch.DockState == DockState.Hidden)
                     {
-                        ch.MdiParent = ___me;
+                        ch.MdiParent = _me;
                         ch.Show(__dockPanel);
 
                         ch.DockState = getDefaultState(ch.Text.ToLower());

@@ -49,7 +49,7 @@ namespace FenmeTec.GS.UIControl
         /// <summary>
         /// Static, so every instance of this panel shares one re-entry guard for the list refresh.
         /// </summary>
-        private static bool ___isUpdating = false;
+        private static bool _isUpdating = false;
         public class chistory
         {
             /// <summary>
@@ -58,10 +58,10 @@ namespace FenmeTec.GS.UIControl
             /// </summary>
             public void Add(MAVLinkMessage msg)
             {
-                _mesages.Enqueue(msg);
-                if( _mesages.Count >= MaxCount)
+                _messages.Enqueue(msg);
+                if( _messages.Count >= MaxCount)
                 {
-                    _mesages.Dequeue();
+                    _messages.Dequeue();
                 }
             }
             /// <summary>
@@ -71,10 +71,10 @@ namespace FenmeTec.GS.UIControl
             {
                 get
                 {
-                    return _mesages.Last();
+                    return _messages.Last();
                 }
             }
-            Queue<MAVLinkMessage> _mesages = new Queue<MAVLinkMessage>();
+            Queue<MAVLinkMessage> _messages = new Queue<MAVLinkMessage>();
             public int MaxCount = 10;
         }
         public class sDataItem
@@ -303,9 +303,9 @@ namespace FenmeTec.GS.UIControl
         private void _timer_Tick(object? sender, EventArgs e)
         {
             _timer.Stop();
-            if (!___isUpdating)
+            if (!_isUpdating)
             {
-                ___isUpdating = true;
+                _isUpdating = true;
                 lock (_messages)
                 {
                     _isStart = false;
@@ -348,7 +348,7 @@ namespace FenmeTec.GS.UIControl
                         __listView.EndUpdate();
                     }
                 }
-                ___isUpdating = false;
+                _isUpdating = false;
                 return;
             }
             // Reached only when a refresh is already in progress; the timer stays stopped until
