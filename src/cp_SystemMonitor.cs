@@ -21,7 +21,7 @@ public class cp_SystemMonitor{
     private int _physicalCoreCount;
     public cp_SystemMonitor() {
         currentProcess = Process.GetCurrentProcess();
-        currentProcess.Refresh();;
+        currentProcess.Refresh();
         cpuUsages = new Queue<float>(5);
         memoryUsages = new Queue<long>(5);
         threadCounts = new Queue<int>(5);

@@ -113,8 +113,8 @@ namespace FenmeTec
          __topMostToolStripMenuItem.Checked = settings.window_main_topmost;
 
          // Both items are set from one value so exactly one bridge mode shows as checked.
-         __mavlToolStripMenuItem.Checked = (bool)settings.bridgeIsMavlink;
-         __directToolStripMenuItem.Checked = !(bool)settings.bridgeIsMavlink;
+         __mavlToolStripMenuItem.Checked = settings.bridgeIsMavlink;
+         __directToolStripMenuItem.Checked = !settings.bridgeIsMavlink;
       }
 
       void saveWinSettings()

@@ -67,9 +67,6 @@ namespace FenmeTec.Bridge
             // Bridge_OnConnected therefore does not trigger a rate change.
             if (_global.mavBridge[ID].Baud != baud)
             {
-                string url = _global.mavBridge[ID].URL;
-                int port = _global.mavBridge[ID].Port;
-                string uart = _global.mavBridge[ID].Uart;
                 _global.mavBridge[ID].ChangeBaud(baud);
             }
         }

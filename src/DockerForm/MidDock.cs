@@ -671,8 +671,6 @@ namespace FenmeTec.DockerForm
 
         public void DefaultSetting(bool reset= false)
         {
-            var iPortion = __dockPanel.Height / Bridges.Length;
-
             foreach (DockContent child in Children)
             {
                 // The default placement is chosen from the lower-cased title. A title with no case
@@ -732,12 +730,12 @@ namespace FenmeTec.DockerForm
                 // same type. The replacement is not written back into Bridges.
                 if (!ch.IsHandleCreated)
                 {
-                    var newcon = Activator.CreateInstance(ch.GetType());
-                    ((DockContent)newcon).MdiParent = _me;
-                    ((DockContent)newcon).Show(__dockPanel);
-                    ((DockContent)newcon).DockState = getDefaultState(((Form)newcon).Text.ToLower());
-                    ((Form)newcon).FormClosing += Mdi_FormClosing;
-                    added.Add((DockContent)newcon);
+                    var newcon = (DockContent)Activator.CreateInstance(ch.GetType());
+                    newcon.MdiParent = _me;
+                    newcon.Show(__dockPanel);
+                    newcon.DockState = getDefaultState(newcon.Text.ToLower());
+                    newcon.FormClosing += Mdi_FormClosing;
+                    added.Add(newcon);
                 }
 
                 else

@@ -85,7 +85,6 @@ namespace FenmeTec.GS
                     // param_id is a fixed 16-byte field padded with zeros, so the zeros are
                     // stripped to get the name.
                     string paramid = Encoding.UTF8.GetString(p.param_id).Replace("\0", "");
-                    string message = "paramid::" + paramid + ", " + "value: " + p.param_value.ToString();
                     showParam(paramid, p.param_value.ToString());
                     break;
 

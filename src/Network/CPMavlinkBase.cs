@@ -159,8 +159,7 @@ namespace FenmeTec.Network
             if (IsCom ? _serialPort == null || !_serialPort.IsOpen : _stream == null || !_stream.CanWrite) return;
 
             MavlinkParse parser = new MavlinkParse();
-            Byte[] sendData;
-            sendData = parser.GenerateMAVLinkPacket20(msgid, data, sign, sysid, compid, sequence);
+            Byte[] sendData = parser.GenerateMAVLinkPacket20(msgid, data, sign, sysid, compid, sequence);
 
             writeStream(sendData);
         }
@@ -297,10 +296,6 @@ namespace FenmeTec.Network
                     if (!this._running) return;
                     this._running = false;
 
-                    if (this._thread != null)
-                    {
-                        bool alive = this._thread.IsAlive;
-                    }
                     try
                     {
                         if (this._stream != null)
@@ -334,7 +329,7 @@ namespace FenmeTec.Network
         {
             byte[] buffer = _readBuf;
             int? size = 0;
-            int blen = 1024 * 10;
+            int blen = buffer.Length;
 
             if (IsCom)
             {

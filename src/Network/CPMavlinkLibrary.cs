@@ -37,7 +37,6 @@ namespace FenmeTec.Network
         /// </summary>
         public void SendMissionWaypoint1(Stream stream)
         {
-            MAVLink MAVBase = new MAVLink();
             byte sysid = 1;
             byte compid = 1;
             byte mysysid = 255;
@@ -71,8 +70,7 @@ namespace FenmeTec.Network
                 };
                 MavlinkUtil.StructureToByteArray(p);
                 MavlinkParse parser = new MavlinkParse();
-                byte[] sendData;
-                sendData = parser.GenerateMAVLinkPacket20(MAVLink.MAVLINK_MSG_ID.MISSION_ITEM, p,
+                byte[] sendData = parser.GenerateMAVLinkPacket20(MAVLink.MAVLINK_MSG_ID.MISSION_ITEM, p,
                     false,
                     mysysid,
                     mycompid

@@ -191,7 +191,6 @@ namespace FenmeTec.GS.UIControl
         {
             Forms.SITLForm uf = new Forms.SITLForm();
             uf.Show();
-            String com = SelectedItems[0].SubItems[1].Text;
 
             OnShowGS?.Invoke(this, EventArgs.Empty);
         }
@@ -219,7 +218,6 @@ namespace FenmeTec.GS.UIControl
 
             foreach (ListViewItem item in Items)
             {
-                String temp = item.SubItems[1].Text;
                 if (item.SubItems[1].Text == strUart)
                 {
                     item.BackColor = SystemColors.Window;
@@ -251,8 +249,6 @@ namespace FenmeTec.GS.UIControl
         
         private void Item_ClickConsoleView(object sender, EventArgs e)
         {
-            String strUart = SelectedItems[0].SubItems[1].Text;
-
             if (_global.Serial.IsConnected == false)
             {
                 // 본체
@@ -415,7 +411,6 @@ namespace FenmeTec.GS.UIControl
             {
                 deepbridge.MavBridge br = (deepbridge.MavBridge)sender;
                 strUart = br.Uart;
-                int nID = br.ID;
             }
             else if (sender is CPSerial)
             {
@@ -427,7 +422,6 @@ namespace FenmeTec.GS.UIControl
             {
                 foreach (ListViewItem item in Items)
                 {
-                    string temp = item.SubItems[1].Text;
                     if (item.SubItems[1].Text == strUart)
                     {
                         item.BackColor = SystemColors.Window;
@@ -693,7 +687,7 @@ namespace FenmeTec.GS.UIControl
             }
             foreach (ManagementObject manageObj in ManageObjCol)
             {
-                return ((ManagementObject)manageObj)["description"].ToString();
+                return manageObj["description"].ToString();
             }
             return "Unknown device";
         }
@@ -711,7 +705,6 @@ namespace FenmeTec.GS.UIControl
                     if (key.Value == null)
                         continue;
 
-                    int idx = key.Value.ToString().ToLower().IndexOf("link");
                     str += key.Value?.ToString() + ", ";
 
                 }

@@ -216,7 +216,7 @@ namespace FenmeTec.GS.UIControl
                             {
                                 // Formatted on the bridge thread; only the text assignment is
                                 // marshalled to the text box.
-                                string msg = $"{ConvertStructToText(m.data, "")}";
+                                string msg = ConvertStructToText(m.data, "");
 
                                 Action action = new Action(() =>
                                 {
@@ -334,7 +334,7 @@ namespace FenmeTec.GS.UIControl
                                 else
                                 {
                                     row = new ListViewItem((__listView.Items.Count + 1).ToString());
-                                    row.SubItems.Add(item.msgstr.ToString());
+                                    row.SubItems.Add(item.msgstr);
                                     row.SubItems.Add(count);
                                     row.SubItems.Add(item.msg.msgid.ToString());
                                     __listView.Items.Add(row);
@@ -425,7 +425,7 @@ namespace FenmeTec.GS.UIControl
                 return "";
             }
             StringBuilder sb = new StringBuilder();
-            sb.AppendLine($"{structure.ToString()}");
+            sb.AppendLine(structure.ToString());
             foreach (var field in structure.GetType().GetFields())
             {
                 string fieldName = field.Name;
