@@ -25,10 +25,6 @@ namespace FenmeTec.Bridge
                 _global.mavBridge[ID].OnConnected += Bridge_OnConnected;
                 _global.mavBridge[ID].OnDisconnected += Bridge_OnDisconnected;
                 
-                // The designer wires the handler too; removing it first keeps a single subscription.
-                this.__baud.SelectedIndexChanged -= __baud_SelectedIndexChanged;
-                this.__baud.SelectedIndexChanged += __baud_SelectedIndexChanged;
-
                 // The bridge writes its console output and rate into these controls.
                 _global.mavBridge[ID].ConsoleView = this.__textBox;
                 _global.mavBridge[ID].RateView = this.__label;
